@@ -1,0 +1,72 @@
+using System.Text;
+using System.Net;
+using System.IO;
+
+namespace TodoSoftware.Common
+{
+	public static class HttpClient
+    {
+        #region Fields
+        private static IWebProxy proxy;
+        #endregion
+
+        #region Methods
+        /// <summary>
+        /// The whole body is read into memory. Each 8192-byte chunk is decoded as ASCII, so any
+        /// byte above 127 becomes '?'.
+        /// </summary>
+        private static string MakeRequest(string url, string method)
+        {
+            byte[] buffer = new byte[8192];
+            HttpWebRequest req = (HttpWebRequest)WebRequest.Create(url);
+            req.Method = method;
+            // A null proxy is assigned as is, which on this framework means no proxy rather than
+            // the system default.
+            req.Proxy = Proxy;
+            // A non-success status throws WebException. The response and stream are not disposed.
+            HttpWebResponse resp = (HttpWebResponse)req.GetResponse();
+            Stream responseStream = resp.GetResponseStream();
+            int count = 0;
+            StringBuilder sb = new StringBuilder();
+            do
+            {
+                count = responseStream.Read(buffer, 0, buffer.Length);
+                if (count != 0)
+                {
+                    sb.Append(Encoding.ASCII.GetString(buffer, 0, count));
+                }
+            }
+            while (count > 0);
+
+            string str = sb.ToString();
+            return str;
+        }
+
+        public static string Get(string url)
+        {
+            return MakeRequest(url, "GET");
+        }
+
+        public static string Post(string url)
+        {
+            return MakeRequest(url, "POST");
+        }
+
+        public static string Head(string url)
+        {
+            return MakeRequest(url, "HEAD");
+        } 
+        #endregion
+
+        #region Properties
+        /// <summary>
+        /// Shared by every request made after it is set.
+        /// </summary>
+        public static IWebProxy Proxy
+        {
+            get { return proxy; }
+            set { proxy = value; }
+        }
+        #endregion
+    }
+}
