@@ -65,20 +65,20 @@ namespace TodoSoftware.Settings
                                     "FROM tblSetting " +
                                     "WHERE settingname = " + Database.Quote(name);
                     System.Data.SQLite.SQLiteDataReader dataReader;
-                    // The reader is used without calling Read() and is never closed here, so the
-                    // columns come from whatever position Reader leaves it at.
-                    if (database.Reader(sql, out dataReader))
+                    if (database.Reader(sql, out dataReader) && dataReader.Read())
                     {
                         SettingValue value = SettingValue.Parse(dataReader.GetString(1), dataReader.GetString(2));
                         // Caches under the name the database returns, which may differ in case
                         // from the requested name.
                         Add(dataReader.GetString(0), value);
+                        dataReader.Close();
                         return value;
                     }
                     else
                     {
                         // A failed lookup throws, whereas the initial load only shows a message
                         // box.
+                        if (dataReader != null) dataReader.Close();
                         throw new ApplicationException("SQL Error getting setting: \"" + name + "\"\n" + database.SqlException);
                     }
                 }
