@@ -20,10 +20,15 @@ namespace TodoSoftware.Common
             byte[] buffer = new byte[8192];
             HttpWebRequest req = (HttpWebRequest)WebRequest.Create(url);
             req.Method = method;
+            if (method == "POST")
+            {
+                // An empty body, sent with its length, as servers refuse a POST without one.
+                req.ContentLength = 0;
+            }
             // A null proxy is assigned as is, which on this framework means no proxy rather than
             // the system default.
             req.Proxy = Proxy;
-            // A non-success status throws WebException. The response and stream are not disposed.
+            // A non-success status throws WebException.
             HttpWebResponse resp = (HttpWebResponse)req.GetResponse();
             Stream responseStream = resp.GetResponseStream();
             int count = 0;
@@ -37,6 +42,8 @@ namespace TodoSoftware.Common
                 }
             }
             while (count > 0);
+            responseStream.Close();
+            resp.Close();
 
             string str = sb.ToString();
             return str;
