@@ -67,7 +67,16 @@ namespace TodoSoftware.Settings
                     System.Data.SQLite.SQLiteDataReader dataReader;
                     if (database.Reader(sql, out dataReader) && dataReader.Read())
                     {
-                        SettingValue value = SettingValue.Parse(dataReader.GetString(1), dataReader.GetString(2));
+                        SettingValue value;
+                        try
+                        {
+                            value = SettingValue.Parse(dataReader.GetString(1), dataReader.GetString(2));
+                        }
+                        catch
+                        {
+                            dataReader.Close();
+                            throw;
+                        }
                         // Caches under the name the database returns, which may differ in case
                         // from the requested name.
                         Add(dataReader.GetString(0), value);
@@ -142,10 +151,10 @@ namespace TodoSoftware.Settings
 
             // Fetch all the database settings
             string sql = "SELECT settingname, typecode, settingvalue FROM tblSetting";
+            System.Data.SQLite.SQLiteDataReader dataReader = null;
 
             try
             {
-                System.Data.SQLite.SQLiteDataReader dataReader;
                 if (database.Reader(sql, out dataReader))
                 {
                     while (dataReader.Read())
@@ -153,7 +162,6 @@ namespace TodoSoftware.Settings
                         SettingValue value = SettingValue.Parse(dataReader.GetString(1), dataReader.GetString(2));
                         Add(dataReader.GetString(0), value);
                     }
-                    // Not reached if parsing throws, so on that path the reader stays open.
                     dataReader.Close();
                 }
                 else
@@ -163,6 +171,7 @@ namespace TodoSoftware.Settings
             }
             catch (Exception ex)
             {
+                if (dataReader != null) dataReader.Close();
                 MessageBox.Show(ex.Message, Resources.SqlErrorTitleText);
             }
         }
