@@ -12,12 +12,13 @@ namespace TodoSoftware.Common
 
         #region Methods
         /// <summary>
-        /// The whole body is read into memory. Each 8192-byte chunk is decoded as ASCII, so any
-        /// byte above 127 becomes '?'.
+        /// The whole body is read into memory and decoded as UTF-8, a character split between
+        /// two 8192-byte chunks included.
         /// </summary>
         private static string MakeRequest(string url, string method)
         {
             byte[] buffer = new byte[8192];
+            Decoder decoder = Encoding.UTF8.GetDecoder();
             HttpWebRequest req = (HttpWebRequest)WebRequest.Create(url);
             req.Method = method;
             if (method == "POST")
@@ -38,7 +39,9 @@ namespace TodoSoftware.Common
                 count = responseStream.Read(buffer, 0, buffer.Length);
                 if (count != 0)
                 {
-                    sb.Append(Encoding.ASCII.GetString(buffer, 0, count));
+                    char[] chars = new char[decoder.GetCharCount(buffer, 0, count)];
+                    decoder.GetChars(buffer, 0, count, chars, 0);
+                    sb.Append(chars);
                 }
             }
             while (count > 0);
