@@ -18,6 +18,7 @@ namespace TodoSoftware.Common
         private static string MakeRequest(string url, string method)
         {
             byte[] buffer = new byte[8192];
+            char[] chars = new char[Encoding.UTF8.GetMaxCharCount(buffer.Length)];
             Decoder decoder = Encoding.UTF8.GetDecoder();
             HttpWebRequest req = (HttpWebRequest)WebRequest.Create(url);
             req.Method = method;
@@ -39,9 +40,7 @@ namespace TodoSoftware.Common
                 count = responseStream.Read(buffer, 0, buffer.Length);
                 if (count != 0)
                 {
-                    char[] chars = new char[decoder.GetCharCount(buffer, 0, count)];
-                    decoder.GetChars(buffer, 0, count, chars, 0);
-                    sb.Append(chars);
+                    sb.Append(chars, 0, decoder.GetChars(buffer, 0, count, chars, 0));
                 }
             }
             while (count > 0);
