@@ -47,8 +47,7 @@ namespace TodoSoftware.Common
             responseStream.Close();
             resp.Close();
 
-            string str = sb.ToString();
-            return str;
+            return sb.ToString();
         }
 
         public static string Get(string url)
